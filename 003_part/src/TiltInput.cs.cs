@@ -1,0 +1,122 @@
+using UnityEngine;
+
+public class TiltInput
+{
+    int haveInitialRotation;
+    Quaternion initialRotation;
+    Quaternion currRotation;
+    Quaternion unadjustedPrevRotation;
+    Quaternion unadjustedCurrRotation;
+
+    static TiltInput instance;
+
+    //private singleton ctor
+    TiltInput()
+    {
+        if (HasGyro())
+        {
+            haveInitialRotation = 0;
+        }
+        else
+        {
+            // Without a gyro the counter starts at the threshold, so calibration is skipped and
+            // the initial rotation stays identity.
+            haveInitialRotation = 60;
+        }
+
+        //Debug
+        var joysticks = Input.GetJoystickNames();
+        foreach (string jn in joysticks)
+        {
+            string jname = jn;
+            Debug.Log("Found Joystick: " + jname);
+        }
+
+        initialRotation = Quaternion.identity;
+        currRotation = Quaternion.identity;
+        unadjustedPrevRotation = Quaternion.identity;
+        unadjustedCurrRotation = Quaternion.identity;
+    }
+
+    #region Singleton
+    public static TiltInput Instance()
+    {
+        if (instance == null)
+        {
+            instance = new TiltInput();
+        }
+        return instance;
+    }
+    #endregion
+    
+    //------------------------------------------------------
+
+    public bool HasGyro ()
+    {
+        return (RemoteInput.gyro != null && RemoteInput.gyro.enabled);
+    }
+    
+    public bool IsCalibrating ()
+    {
+        // Calibration lasts 60 Update calls, counted in frames rather than time.
+        return haveInitialRotation < 60;
+    }
+    
+    public void Update ()
+    {
+        unadjustedPrevRotation = unadjustedCurrRotation;
+
+        Quaternion tempRot = new Quaternion();
+        float rotFactor = 0.0f;
+
+        //unity's gyro is backwards from what common sense would suggest
+        if (HasGyro())
+        {
+            rotFactor = 0.2f;
+
+            Quaternion gyroRot = RemoteInput.gyro.attitude;
+			var gyroEuler = gyroRot.eulerAngles;
+			// X and Y are negated, Z kept, to turn the gyro attitude into this scene's rotation
+			// convention.
+			tempRot = Quaternion.Euler(-gyroEuler.x, -gyroEuler.y, gyroEuler.z);
+        } else {
+            rotFactor = 0.01f;
+
+            //fake gyro using fingers
+            float yaw = Input.GetAxis("Tilt X")*180.0f;
+            float pitch = -Input.GetAxis("Tilt Y")*180.0f;
+            
+            // Tilt axes in -1..1 give up to 180 degrees each; pitch is applied after roll.
+            tempRot = Quaternion.Euler(pitch, 0.0f, 0.0f) *
+                Quaternion.Euler(0.0f, 0.0f, yaw);
+        }
+
+        if (IsCalibrating())
+        {
+            //store last sample for calibration
+            initialRotation = tempRot;
+
+            //we need several samples to hold
+            ++haveInitialRotation;
+            if (haveInitialRotation == 60)
+            {
+                currRotation = tempRot;
+            }
+        } else {
+            // The blend factor grows with total run time, not frame time: with a gyro, Time.time 5
+            // gives 1.0, so smoothing fades out and Slerp clamps at the target.
+            unadjustedCurrRotation = Quaternion.Slerp(unadjustedPrevRotation, tempRot, Time.time*rotFactor);
+            currRotation = Quaternion.Inverse(initialRotation) * unadjustedCurrRotation;
+        }
+    }
+
+    public Quaternion GetAttitude ()
+    {
+        return currRotation;
+    }
+    
+    public float GetScreenRotationAngle ()
+    {
+        return 180.0f - unadjustedCurrRotation.eulerAngles.z;
+    }
+}
