@@ -200,6 +200,10 @@ public sealed class RemoteInputManager : MonoBehaviour
 	{
 		_isNetworkConnected = false;
 		_numConnected = 0;
+
+		// The server's sources left with it; RemoteInput goes back to the local source.
+		foreach (var ri in GetRemoteInputs())
+			UnregisterSource(ri);
 	}
 	
 	public void OnPlayerConnected(NetworkPlayer player)
