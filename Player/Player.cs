@@ -96,25 +96,28 @@ public static class Player
 		Show(label, () => guiText.text.Replace("\n", " / "));
 	}
 
-	static void ShowCamera(Camera camera)
+	// The two GUITexts and the camera that both scenes' scripts drive.
+	static Camera TextsAndCamera(out GUIText debugWatch1, out GUIText debugWatch2)
 	{
+		debugWatch1 = Make<GUIText>("DebugWatch1");
+		debugWatch2 = Make<GUIText>("DebugWatch2");
+		var camera = Make<Camera>("Main Camera");
+		ShowText("watch1", debugWatch1);
+		ShowText("watch2", debugWatch2);
 		Show("camera", () => camera.transform.position + " " + camera.transform.rotation);
+		return camera;
 	}
 
 	static void GyroScene()
 	{
-		var debugWatch1 = Make<GUIText>("DebugWatch1");
-		var debugWatch2 = Make<GUIText>("DebugWatch2");
-		var camera = Make<Camera>("Main Camera");
+		GUIText debugWatch1, debugWatch2;
+		var camera = TextsAndCamera(out debugWatch1, out debugWatch2);
 		Make<NewBehaviourScript>("Gyro", s =>
 		{
 			s.debugWatch1 = debugWatch1;
 			s.debugWatch2 = debugWatch2;
 			s.targetCamera = camera;
 		});
-		ShowText("watch1", debugWatch1);
-		ShowText("watch2", debugWatch2);
-		ShowCamera(camera);
 	}
 
 	// The manager's scene: it keeps the sources, and connects when a role is given.
@@ -141,9 +144,8 @@ public static class Player
 
 	static void GameScene()
 	{
-		var debugWatch1 = Make<GUIText>("DebugWatch1");
-		var debugWatch2 = Make<GUIText>("DebugWatch2");
-		var camera = Make<Camera>("Main Camera");
+		GUIText debugWatch1, debugWatch2;
+		var camera = TextsAndCamera(out debugWatch1, out debugWatch2);
 		var webcamDisplay = Make<Renderer>("WebcamDisplay").gameObject;
 		var arrow = new GameObject("GravityDirectionArrow");
 		Make<GameSceneGlobal>("GameSceneGlobal", g =>
@@ -154,9 +156,6 @@ public static class Player
 			g.webcamDisplay = webcamDisplay;
 			g.gravityDirectionArrow = arrow;
 		});
-		ShowText("watch1", debugWatch1);
-		ShowText("watch2", debugWatch2);
-		ShowCamera(camera);
 		Show("arrow", () => arrow.transform.rotation.ToString());
 		Show("webcam", () => webcamDisplay.activeSelf
 			? ((WebCamTexture)webcamDisplay.renderer.material.mainTexture).deviceName + " " + webcamDisplay.transform.rotation

@@ -192,7 +192,9 @@ namespace UnityEngine
 		// At the end of each frame the owner sends the state of what it made to every peer.
 		internal static void SerializeOwned()
 		{
-			foreach (var view in owned.Where(v => v && peers.Count > 0))
+			if (peers.Count == 0)
+				return;
+			foreach (var view in owned.Where(v => v))
 			{
 				var stream = new BitStream();
 				SendToScripts(view.gameObject, "OnSerializeNetworkView", stream);
