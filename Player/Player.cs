@@ -121,7 +121,7 @@ public static class Player
 	}
 
 	// The manager's scene: it keeps the sources, and connects when a role is given.
-	public static RemoteInputManager Manager(bool server, string client, int port)
+	public static void Manager(bool server, string client, int port)
 	{
 		var prefab = Engine.Prefab("RemoteInputSource");
 		prefab.AddComponent<NetworkView>();
@@ -139,7 +139,6 @@ public static class Player
 		ShowText("output", manager.guiTextOutput);
 		Show("RemoteInput", () => "isMine=" + RemoteInput.isMine + " attitude=" + RemoteInput.gyro.attitude
 			+ " acceleration=" + RemoteInput.acceleration + " trueHeading=" + RemoteInput.compass.trueHeading);
-		return manager;
 	}
 
 	static void GameScene()
