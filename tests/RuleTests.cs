@@ -34,9 +34,9 @@ public class RuleTests
 		Player.Manager(false, null, 0);
 		Engine.Frame();
 		Input.SetAxis("Tilt X", 0.25f);
-		Time.time = 100;	// Long enough for the smoothing to reach the tilt
 		var tiltInput = TiltInput.Instance();
-		tiltInput.Update();
+		for (int frame = 0; frame < 2000; frame++)	// Long enough for the smoothing to reach the tilt
+			tiltInput.Update();
 		Assert.Equal(180 - 45, tiltInput.GetScreenRotationAngle(), 3);
 	}
 }

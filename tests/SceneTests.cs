@@ -52,9 +52,11 @@ public class SceneTests
 	[Fact]
 	public void GameSceneCalibratesThenTurnsTheCameraByTheGyroscope()
 	{
-		var frames = Run("game --gyro", Frames(61, "gyro.gravity=0,-1,0").Append(QuarterTurnAboutY).Concat(Frames(58)));
+		// The turn comes after the first 5 seconds and is still smoothed.
+		var frames = Run("game --gyro", Frames(400, "gyro.gravity=0,-1,0").Append(QuarterTurnAboutY).Concat(Frames(58)));
 		Assert.Contains("watch1: Checking gyroscope, | watch2: hold device steady...", frames[59]);
-		Assert.Contains("watch1: 0 / -1 / 0 | watch2:  | camera: (10.0, 0.0, 0.0) (0.0, -0.7, 0.0, 0.7) | arrow: (0.7, 0.0, 0.0, 0.7)", frames[119]);
+		Assert.Contains("camera: (3.1, 0.0, -9.5) (0.0, -0.2, 0.0, 1.0)", frames[400]);
+		Assert.Contains("watch1: 0 / -1 / 0 | watch2:  | camera: (10.0, 0.0, 0.0) (0.0, -0.7, 0.0, 0.7) | arrow: (0.7, 0.0, 0.0, 0.7)", frames[458]);
 	}
 
 	[Fact]

@@ -103,9 +103,8 @@ public class TiltInput
                 currRotation = tempRot;
             }
         } else {
-            // The blend factor grows with total run time, not frame time: with a gyro, Time.time 5
-            // gives 1.0, so smoothing fades out and Slerp clamps at the target.
-            unadjustedCurrRotation = Quaternion.Slerp(unadjustedPrevRotation, tempRot, Time.time*rotFactor);
+            // rotFactor is the share of the way to the target taken in a frame at 60 frames a second.
+            unadjustedCurrRotation = Quaternion.Slerp(unadjustedPrevRotation, tempRot, Time.deltaTime*60.0f*rotFactor);
             currRotation = Quaternion.Inverse(initialRotation) * unadjustedCurrRotation;
         }
     }

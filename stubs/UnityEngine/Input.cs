@@ -66,6 +66,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time;	// Seconds since the start, 1/60 a frame
+		public static float deltaTime = 1f / 60;	// Seconds a frame takes
 	}
 
 	public static class Debug
