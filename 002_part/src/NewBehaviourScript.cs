@@ -51,7 +51,7 @@ public class NewBehaviourScript : MonoBehaviour {
 		else
 		{
 			rotation = Quaternion.Inverse(initialRotation) * rotation;
-			targetCamera.gameObject.transform.rotation = Quaternion.Slerp(targetCamera.gameObject.transform.rotation, rotation, Time.time * 0.2f);
+			targetCamera.gameObject.transform.rotation = Quaternion.Slerp(targetCamera.gameObject.transform.rotation, rotation, Time.deltaTime * 60.0f * 0.2f);
 		}
 		
 		// Moves 10 units back along the camera's own forward axis after rotation, so the camera
