@@ -79,8 +79,7 @@ public class GameSceneGlobal : MonoBehaviour
 		
 		tiltInput.Update();
 
-		// Without a gyro this reading is replaced in the same frame by the calibration text or the
-		// gravity readout below, so it shows only as long as nothing later writes debugWatch1.
+		// Without a gyro this notice stays, as the gravity readout below is written only with one.
 		if (!tiltInput.HasGyro())
 		{
 			debugWatch1.text = "No gyro detected";
@@ -102,7 +101,10 @@ public class GameSceneGlobal : MonoBehaviour
 			// below (100 - 10).
 			targetCamera.gameObject.transform.Translate(0, 0, 100);
 		} else {
-			debugWatch1.text = Input.gyro.gravity.x.ToString() + "\n" + Input.gyro.gravity.y + "\n" + Input.gyro.gravity.z;
+			if (tiltInput.HasGyro())
+			{
+				debugWatch1.text = Input.gyro.gravity.x.ToString() + "\n" + Input.gyro.gravity.y + "\n" + Input.gyro.gravity.z;
+			}
 			debugWatch2.text = "";
 
 			// Applies the attitude relative to the calibration pose, so the device pose held
