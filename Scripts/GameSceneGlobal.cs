@@ -40,9 +40,8 @@ public class GameSceneGlobal : MonoBehaviour
 		string camToUse = null;
 		// The first front camera found is kept only as a fallback; any rear camera replaces it and
 		// ends the search.
-		foreach (WebCamDevice d in WebCamTexture.devices)
+		foreach (WebCamDevice cam in WebCamTexture.devices)
 		{
-			WebCamDevice cam = d;
 			if (cam.isFrontFacing)
 			{
 				//front facing camera, defer decision until we found out if a rear camera exists first

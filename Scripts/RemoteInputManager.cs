@@ -133,8 +133,7 @@ public sealed class RemoteInputManager : MonoBehaviour
 		if (remoteInputs.Count == 1)
 			firstRemoteInput = ri;
 
-		var s = remoteInputs.Count;
-		guiTextOutput.text += "numRI: " + s + "\n";
+		guiTextOutput.text += "numRI: " + remoteInputs.Count + "\n";
 	}
 
 	private bool UnregisterSource(RemoteInputSource ri)

@@ -25,10 +25,8 @@ public class TiltInput
         }
 
         //Debug
-        var joysticks = Input.GetJoystickNames();
-        foreach (string jn in joysticks)
+        foreach (string jname in Input.GetJoystickNames())
         {
-            string jname = jn;
             Debug.Log("Found Joystick: " + jname);
         }
 
@@ -74,8 +72,7 @@ public class TiltInput
         {
             rotFactor = 0.2f;
 
-            Quaternion gyroRot = RemoteInput.gyro.attitude;
-			var gyroEuler = gyroRot.eulerAngles;
+			var gyroEuler = RemoteInput.gyro.attitude.eulerAngles;
 			// X and Y are negated, Z kept, to turn the gyro attitude into this scene's rotation
 			// convention.
 			tempRot = Quaternion.Euler(-gyroEuler.x, -gyroEuler.y, gyroEuler.z);
