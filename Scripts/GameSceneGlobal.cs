@@ -88,7 +88,7 @@ public class GameSceneGlobal : MonoBehaviour
 		
 		// The camera is rebuilt from the origin every frame; the later Translate calls are
 		// relative, so skipping this reset would let the offsets add up frame after frame.
-		targetCamera.gameObject.transform.position = new Vector3(0, 0, 0); //set camera back to target position
+		targetCamera.gameObject.transform.position = Vector3.zero; //set camera back to target position
 
 		if (tiltInput.IsCalibrating())
 		{

@@ -34,7 +34,7 @@ public class NewBehaviourScript : MonoBehaviour {
 		debugWatch1.text = "Gyro: " + Input.gyro.enabled + " : " + Input.gyro.attitude;
 		debugWatch2.text = string.Empty + initialRotation;
  
-		targetCamera.gameObject.transform.position = new Vector3(0, 0, 0);
+		targetCamera.gameObject.transform.position = Vector3.zero;
 		
 		Vector3 orientation = Input.gyro.attitude.eulerAngles;
 		// Negating x and y flips the sensor's handedness into Unity's.
