@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		static int frameCount;
-
 		// A GameObject that takes no part in frames, only to be cloned.
 		public static GameObject Prefab(string name)
 		{
@@ -28,7 +26,6 @@ namespace UnityEngine
 		// Runs one frame; false once the application quits.
 		public static bool Frame()
 		{
-			Time.time = frameCount++ / 60f;
 			Network.Poll();
 			var behaviours = Behaviours();
 			foreach (var b in behaviours.Where(b => !b.started))

@@ -65,7 +65,6 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time;	// Seconds since the start, 1/60 a frame
 		public static float deltaTime = 1f / 60;	// Seconds a frame takes
 	}
 
